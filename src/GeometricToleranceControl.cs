@@ -6,6 +6,10 @@ namespace Cannoli.Controls
     {
     }
 
+    public class SizeToleranceDescription
+    {
+    }
+
     public class GeometricToleranceControl : System.Windows.Controls.Control
     {
         /// <summary>
