@@ -44,7 +44,7 @@ namespace Cannoli.Controls
         }
 
         public static readonly DependencyProperty ValueProperty
-            = DependencyProperty.Register("ValueProperty", typeof(double), typeof(PieChartPiece),
+            = DependencyProperty.Register("Value", typeof(double), typeof(PieChartPiece),
             new UIPropertyMetadata(OnValueChange));
 
         [Category("Cannoli")]
@@ -52,14 +52,7 @@ namespace Cannoli.Controls
         public double Value
         {
             get { return (double)GetValue(ValueProperty); }
-            // Only assignments through this property update IsValueBelowThreshold. Bindings,
-            // styles and direct SetValue calls skip the line below. For example, 3 sets it true
-            // and 5 sets it false.
-            set
-            {
-                SetValue(ValueProperty, value);
-                IsValueBelowThreshold = (value < MinimumValueForCallout);
-            }
+            set { SetValue(ValueProperty, value); }
         }
 
         public static readonly DependencyProperty StartAngleProperty
@@ -151,6 +144,15 @@ namespace Cannoli.Controls
         }
 
         /// <summary>
+        /// Lays out the Value given before the template once the piece is loaded, when the template
+        /// is applied and the first layout is done.
+        /// </summary>
+        public PieChartPiece()
+        {
+            Loaded += (sender, e) => OnValueChange(this, new DependencyPropertyChangedEventArgs(ValueProperty, Value, Value));
+        }
+
+        /// <summary>
         /// Builds the callout only when the property is switched on. Switching it off changes
         /// nothing here.
         /// </summary>
@@ -209,9 +211,11 @@ namespace Cannoli.Controls
             PieChartPiece piece = d as PieChartPiece;
             if (piece == null)
                 return;
-            // Values are clamped to 0..100 only once the template has supplied the arc; earlier
-            // values stay as set. Reassigning Value re-enters this callback, which then finds it
-            // in range.
+            // For example, 3 sets it true and 5 sets it false.
+            piece.IsValueBelowThreshold = piece.Value < MinimumValueForCallout;
+            // Values set before the template has supplied the arc are laid out when the piece is
+            // loaded. Values are clamped to 0..100; reassigning Value re-enters this callback,
+            // which then finds it in range.
             if (piece.MyArc == null)
             {
                 return;
@@ -224,6 +228,8 @@ namespace Cannoli.Controls
             {
                 piece.Value = 100;
             }
+            piece.GetPieShare();
+            piece.UpdatePiecePosition(piece.StartAngle);
         }
 
         /// <summary>

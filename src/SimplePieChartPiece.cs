@@ -28,7 +28,7 @@ namespace Cannoli.Controls
         }
 
         public static readonly DependencyProperty ValueProperty
-            = DependencyProperty.Register("ValueProperty", typeof(double), typeof(SimplePieChartPiece),
+            = DependencyProperty.Register("Value", typeof(double), typeof(SimplePieChartPiece),
             new UIPropertyMetadata(OnValueChange));
 
         [Category("Cannoli")]
@@ -112,6 +112,15 @@ namespace Cannoli.Controls
             DefaultStyleKeyProperty.OverrideMetadata(typeof(SimplePieChartPiece), new FrameworkPropertyMetadata(typeof(SimplePieChartPiece)));
         }
 
+        /// <summary>
+        /// Lays out the Value given before the template once the piece is loaded, when the template
+        /// is applied and the first layout is done.
+        /// </summary>
+        public SimplePieChartPiece()
+        {
+            Loaded += (sender, e) => OnValueChange(this, new DependencyPropertyChangedEventArgs(ValueProperty, Value, Value));
+        }
+
         public double SegmentAngle { get; set; }
 
         /// <summary>
@@ -154,9 +163,9 @@ namespace Cannoli.Controls
             SimplePieChartPiece piece = d as SimplePieChartPiece;
             if (piece == null)
                 return;
-            // Values are clamped to 0..100 only once the template has supplied the arc; values set
-            // earlier stay as they are. Reassigning Value re-enters this callback, which then
-            // finds it in range.
+            // Values set before the template has supplied the arc are laid out when the piece is
+            // loaded. Values are clamped to 0..100; reassigning Value re-enters this callback,
+            // which then finds it in range.
             if (piece.MyArc == null)
             {
                 return;
@@ -169,6 +178,8 @@ namespace Cannoli.Controls
             {
                 piece.Value = 100;
             }
+            piece.GetPieShare();
+            piece.UpdatePiecePosition(piece.StartAngle);
         }
         /// <summary>
         /// Smallest angle, in degrees, that a non-zero segment is drawn with.
