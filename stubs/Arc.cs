@@ -10,7 +10,8 @@ namespace Microsoft.Expression.Shapes
     /// <summary>
     /// Draws a ring segment with Fill. Angles are in degrees, clockwise from straight up, so 0 is the
     /// top and 90 the right. The outer radius is half the smaller side of the render size, and the
-    /// inner radius is that less ArcThickness.
+    /// inner radius is that less ArcThickness. The segment runs clockwise from StartAngle to EndAngle,
+    /// so an EndAngle at or before StartAngle draws nothing, and a sweep of 360 or more the whole ring.
     /// </summary>
     public class Arc : FrameworkElement
     {
@@ -55,9 +56,9 @@ namespace Microsoft.Expression.Shapes
             Point center = new Point(RenderSize.Width / 2, RenderSize.Height / 2);
             double outer = Math.Min(RenderSize.Width, RenderSize.Height) / 2;
             double inner = Math.Max(0, outer - ArcThickness);
-            double start = Math.Min(StartAngle, EndAngle);
-            double sweep = Math.Abs(EndAngle - StartAngle);
-            if (outer <= 0 || sweep == 0)
+            double start = StartAngle;
+            double sweep = EndAngle - StartAngle;
+            if (outer <= 0 || sweep <= 0)
             {
                 return;
             }
