@@ -257,23 +257,23 @@ namespace Cannoli.Controls
 
                 int lineLength = 10;
 
-                var OuterX = pieCenterX + Math.Sin(DegToRad(centerAngle)) * radius;
-                var OuterY = pieCenterY + Math.Cos(DegToRad(centerAngle)) * radius;
-                var PathEndX = pieCenterX + Math.Sin(DegToRad(centerAngle)) * (radius + lineLength);
+                var outerX = pieCenterX + Math.Sin(DegToRad(centerAngle)) * radius;
+                var outerY = pieCenterY + Math.Cos(DegToRad(centerAngle)) * radius;
+                var lineEndX = pieCenterX + Math.Sin(DegToRad(centerAngle)) * (radius + lineLength);
                 double lineEndY = pieCenterY + Math.Cos(DegToRad(centerAngle)) * (radius + lineLength);
 
-                PathFigure pathFigure = new PathFigure() { StartPoint = new Point(OuterX, OuterY) };
-                LineSegment lineSegment = new LineSegment() { Point = new Point(PathEndX, lineEndY) };
+                PathFigure pathFigure = new PathFigure() { StartPoint = new Point(outerX, outerY) };
+                LineSegment lineSegment = new LineSegment() { Point = new Point(lineEndX, lineEndY) };
                 pathFigure.Segments.Add(lineSegment);
                 // Math.Round rounds halves to even, so 0.5 shows as "<1%" and 2.5 as "2%".
-                double calloutSize = Math.Round(segment.Value);
-                if (calloutSize == 0)
+                double roundedPercent = Math.Round(segment.Value);
+                if (roundedPercent == 0)
                 {
                     segment.CalloutText.Text = "<1%";
                 }
                 else
                 {
-                    segment.CalloutText.Text = calloutSize + "%";
+                    segment.CalloutText.Text = roundedPercent + "%";
                 }
                 // Forces a layout pass so that CalloutBox.ActualWidth and ActualHeight below
                 // reflect the new text.
@@ -286,17 +286,17 @@ namespace Cannoli.Controls
                 {
                     horizontalLineLength *= -1;
                 }
-                LineSegment lineExtension = new LineSegment() { Point = new Point(PathEndX + horizontalLineLength, lineEndY) };
+                LineSegment lineExtension = new LineSegment() { Point = new Point(lineEndX + horizontalLineLength, lineEndY) };
                 pathFigure.Segments.Add(lineExtension);
 
                 PathGeometry geometry = new PathGeometry() { Figures = new PathFigureCollection { pathFigure } };
                 segment.CalloutLine.Data = geometry;
                 Thickness margin = segment.CalloutBox.Margin;
-                margin.Left = PathEndX;
+                margin.Left = lineEndX;
                 margin.Top = lineEndY - segment.CalloutBox.ActualHeight;
                 if (centerAngle < 0)
                 {
-                    margin.Left = PathEndX - segment.CalloutBox.ActualWidth;
+                    margin.Left = lineEndX - segment.CalloutBox.ActualWidth;
                 }
 
                 // Middles between 135 and 225 degrees, the lower part of the ring, put the label
