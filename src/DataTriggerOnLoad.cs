@@ -5,7 +5,7 @@ namespace Cannoli.Controls
 	using Microsoft.Expression.Interactivity.Core;
 
 	/// <summary>
-	/// This data trigger fires whenever the current binding value for the solicitor changes. It also fires whether
+	/// This data trigger fires whenever the current value of its Binding changes. It also fires whether
 	/// or not conditions are met when an element is first loaded.
 	/// </summary>
 	public class DataTriggerOnLoad : Microsoft.Expression.Interactivity.Core.DataTrigger
